@@ -475,7 +475,7 @@ namespace WS_LMS
            )
         {
             long Result = 0;
-            string Quotation_No = GET_MAX_ID_COMPANY();
+            string Quotation_No = GET_MAX_ID_COMPANY().ToString();
             string sql = "INSERT INTO Invoice_Manual(" +
 
                                      " CUSTOMER_NAME, CUSTOMER_ADDRESS, CUSTOMER_VATNO,  DESCRIPTION, REMARK,AMOUNT, QUANTITY, TOTAL,PAYMENT_MODE,CREATE_DATE,CREATED_BY,TRN_TYPE,ENTRY_NO,CUSTOMER_ID,CONTACT_NO)" +

@@ -123,7 +123,7 @@ namespace WS_LMS
         public int GET_MAX_ID_INSURANCE()
         {
             int id = 0;
-            string strSelect = @"SELECT   MAX (id)+1 EXIST
+            string strSelect = @"SELECT   ISNULL(MAX (id),0)+1 EXIST
                     FROM insurance_company";
             using (SqlConnection objCon = new SqlConnection(strConn))
             {
@@ -169,7 +169,7 @@ namespace WS_LMS
             DataSet dsWordChangeLaungage = new DataSet();
             try
             {
-                using (SqlCommand myCommand = new SqlCommand(@"SELECT  id, l1name, l2name,Mobile,Email,Username,Password, Street_Name, District, City, Country, Postal_Code, Additional_No, Other_Buyer_Id,  Building_No FROM insurance_company ORDER BY id",
+                using (SqlCommand myCommand = new SqlCommand(@"SELECT  id, l1name, l2name,Mobile,Email,Username,Password, Street_Name, District, City, Country, Postal_Code, Additional_No, Other_Buyer_Id,  Building_No FROM insurance_company WHERE id=@id ORDER BY id",
                     myConnection.GetLMR()))
                 {
                     myCommand.CommandType = CommandType.Text;
@@ -365,7 +365,7 @@ namespace WS_LMS
         public int GET_MAX_ID_COMPANY()
         {
             int id = 0;
-            string strSelect = @"SELECT   MAX (id)+1 EXIST
+            string strSelect = @"SELECT   ISNULL(MAX (id),0)+1 EXIST
                     FROM company";
             using (SqlConnection objCon = new SqlConnection(strConn))
             {
@@ -388,7 +388,7 @@ namespace WS_LMS
             DataSet dsWordChangeLaungage = new DataSet();
             try
             {
-                using (SqlCommand myCommand = new SqlCommand(@"SELECT       id, l1name, l2name, telephone, fax, l1address, l2address, logo, logo_name,Vat_Percent FROM company ORDER BY id",
+                using (SqlCommand myCommand = new SqlCommand(@"SELECT       id, l1name, l2name, telephone, fax, l1address, l2address, logo, logo_name,Vat_Percent FROM company WHERE id=@id ORDER BY id",
                     myConnection.GetLMR()))
                 {
                     myCommand.CommandType = CommandType.Text;

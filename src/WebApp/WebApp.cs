@@ -300,7 +300,7 @@ public int save_QrCode(string quot_no)
        
                     if (result == 1)
                     {
-                        using (cmd = new SqlCommand("select @@identity", myConnection.GetLMR()))
+                        using (cmd = new SqlCommand("select @@identity", cmd.Connection))
                         {
                             SqlDataReader dr1 = cmd.ExecuteReader();
                             if (dr1.HasRows)

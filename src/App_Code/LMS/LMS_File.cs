@@ -121,7 +121,7 @@ namespace WS_LMS
         {
             int no = 0;
 
-            string sql = @"SELECT   MAX (id)+1 EXIST
+            string sql = @"SELECT   ISNULL(MAX (id),0)+1 EXIST
                     FROM customers";
 
             using (SqlConnection Connection = new SqlConnection(LMS.strConn))
@@ -214,7 +214,7 @@ namespace WS_LMS
         {
             int no = 0;
 
-            string sql = @"SELECT   MAX (id)+1 EXIST
+            string sql = @"SELECT   ISNULL(MAX (id),0)+1 EXIST
                     FROM car_tools";
 
             using (SqlConnection Connection = new SqlConnection(LMS.strConn))
@@ -465,7 +465,7 @@ namespace WS_LMS
         {
             int no = 0;
 
-            string sql = @"SELECT   MAX (id)+1 EXIST
+            string sql = @"SELECT   ISNULL(MAX (id),0)+1 EXIST
                     FROM vehicle_brand";
 
             using (SqlConnection Connection = new SqlConnection(LMS.strConn))
@@ -640,7 +640,7 @@ namespace WS_LMS
         {
             int no = 0;
 
-            string sql = @"SELECT   MAX (id)+1 EXIST
+            string sql = @"SELECT   ISNULL(MAX (id),0)+1 EXIST
                     FROM vehicle_model";
 
             using (SqlConnection Connection = new SqlConnection(LMS.strConn))
@@ -848,7 +848,7 @@ namespace WS_LMS
         {
             int no = 0;
 
-            string sql = @"SELECT   MAX (id)+1 EXIST
+            string sql = @"SELECT   ISNULL(MAX (id),0)+1 EXIST
                     FROM locations";
 
             using (SqlConnection Connection = new SqlConnection(LMS.strConn))

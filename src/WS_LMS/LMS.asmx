@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="LMS.asmx.cs" Class="WS_LMS.LMS" %>
