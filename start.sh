@@ -16,8 +16,8 @@ if ! dpkg -s "${packages[@]}" >/dev/null 2>&1; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y --no-install-recommends "${packages[@]}"
 fi
 
-dotnet build src/WS_LMS.csproj -c Release -nologo -v quiet -clp:ErrorsOnly
-dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v quiet -clp:ErrorsOnly
+dotnet build src/WS_LMS.csproj -c Release -nologo -v quiet "-clp:ErrorsOnly;NoSummary"
+dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v quiet "-clp:ErrorsOnly;NoSummary"
 
 pids=()
 stop() {

@@ -584,7 +584,7 @@ namespace WS_LMS
             {
                 string sql = "SELECT " +
                             " M.ID, M.CUSTOMER_ID, M.AMOUNT, M.DESCRIPTION, M.REMARK, M.QUANTITY, M.PAYMENT_MODE,C.l1name CUSTOMER_NAME,"+
-                            "CONVERT (varchar(131), create_date, 103) CREATE_DATE,CREATED_BY,ENTRY_NO,TRN_TYPE,CUSTOMER_ADDRESS,CUSTOMER_VATNO,CONTACT_NO" +
+                            "CONVERT (varchar(131), create_date, 103) CREATE_DATE,CREATED_BY,ENTRY_NO,TRN_TYPE,CUSTOMER_ADDRESS,CUSTOMER_VATNO,M.CONTACT_NO" +
                             " FROM Invoice_Manual M INNER JOIN customers C ON M.CUSTOMER_ID=C.id ORDER BY ID DESC";
 
                 using (SqlCommand cmd = new SqlCommand(sql, myConnection.GetLMR()))

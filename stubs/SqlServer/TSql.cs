@@ -54,6 +54,7 @@ static class TSql
         s = Regex.Replace(s, @"(@\w+)\s*(=|<>|!=|<=|>=|<|>)\s*(-?\d+(?:\.\d+)?)\b", "($1+0) $2 $3");
         Match top = Regex.Match(s, @"^\s*SELECT\s+TOP\s*\(?\s*(@\w+|\d+)\s*\)?", I);
         if (top.Success) s = "SELECT" + s.Substring(top.Length) + " LIMIT " + top.Groups[1].Value;
+        s = NameColumns(s);
         // UPDATE t SET … FROM t AS a INNER JOIN u AS b ON c WHERE w: SQLite would read a self-join.
         Match update = Regex.Match(s, @"^\s*UPDATE\s+(\S+)\s+SET\s+(.*?)\s+FROM\s+\S+\s+AS\s+(\w+)\s+INNER\s+JOIN\s+(\S+)\s+AS\s+(\w+)\s+ON\s+(.*?)\s+WHERE\s+(.*)$", IS);
         if (update.Success)
@@ -77,6 +78,24 @@ static class TSql
             s = $"CREATE TRIGGER {g[1]} AFTER INSERT ON {g[2]} BEGIN {g[3]} FROM {g[2]} AS inserted WHERE inserted.rowid = NEW.rowid{where}; END";
         }
         return Restore(s, literals);
+    }
+
+    // SQL Server names a result column as the query writes it, SQLite as its table declares it: a plain
+    // column in the select list gets its written name as alias (which ORDER BY then finds too).
+    static string NameColumns(string s)
+    {
+        Match select = Regex.Match(s, @"^\s*SELECT\s+", I);
+        if (!select.Success) return s;
+        int end = select.Length;
+        for (int depth = 0; end < s.Length; end++)
+        {
+            if (s[end] == '(') depth++;
+            else if (s[end] == ')') depth--;
+            else if (depth == 0 && Regex.IsMatch(s.Substring(end, Math.Min(6, s.Length - end)), @"^FROM\b", I) && !char.IsLetterOrDigit(s[end - 1])) break;
+        }
+        var items = TopLevel(s.Substring(select.Length, end - select.Length), ',').Select(item =>
+            Regex.Replace(item, @"^\s*(?:\[?\w+\]?\.)?\[?(\w+)\]?\s*$", m => $"{m.Value.TrimEnd()} AS [{m.Groups[1].Value}] "));
+        return s.Substring(0, select.Length) + string.Join(",", items) + s.Substring(end);
     }
 
     // CONVERT, CAST … AS date, DATEADD and DATEDIFF, innermost first.
