@@ -142,38 +142,23 @@ class Session
         Reply(w, false, results => database.Run(this, sql, new(), results));
     }
 
-    void Rpc(BinaryWriter w, byte[] p)
+    // sp_executesql (ProcID 10) or a stored procedure by name, with the parameters sent.
+    void Rpc(BinaryWriter w, byte[] p) => Reply(w, true, results =>
     {
         int pos = BitConverter.ToInt32(p, 0);
         ushort nameLength = BitConverter.ToUInt16(p, pos);
-        pos += 2;
-        string procedure;
-        if (nameLength == 0xFFFF)
-        {
-            procedure = BitConverter.ToUInt16(p, pos) == 10 ? "sp_executesql" : "#" + BitConverter.ToUInt16(p, pos);
-            pos += 2;
-        }
-        else
-        {
-            procedure = Encoding.Unicode.GetString(p, pos, nameLength * 2);
-            pos += nameLength * 2;
-        }
-        pos += 2; // option flags
+        string procedure = nameLength == 0xFFFF
+            ? (BitConverter.ToUInt16(p, pos + 2) == 10 ? "sp_executesql" : "#" + BitConverter.ToUInt16(p, pos + 2))
+            : Encoding.Unicode.GetString(p, pos + 2, nameLength * 2);
+        pos += 2 + (nameLength == 0xFFFF ? 2 : nameLength * 2) + 2; // name, option flags
         var parameters = new List<KeyValuePair<string, object>>();
         while (pos < p.Length && p[pos] != 0x80 && p[pos] != 0xFF)
             parameters.Add(ReadParameter(p, ref pos));
         if (procedure.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
-        {
-            string sql = (string)parameters[0].Value;
-            var values = parameters.Skip(2).ToDictionary(x => x.Key.ToLowerInvariant(), x => x.Value);
-            Reply(w, true, results => database.Run(this, sql, values, results));
-        }
+            database.Run(this, (string)parameters[0].Value, parameters.Skip(2).ToDictionary(x => x.Key.ToLowerInvariant(), x => x.Value), results);
         else
-        {
-            var values = parameters.ToDictionary(x => x.Key.ToLowerInvariant(), x => x.Value);
-            Reply(w, true, results => database.Call(this, procedure, values, results));
-        }
-    }
+            database.Call(this, procedure, parameters.ToDictionary(x => x.Key.ToLowerInvariant(), x => x.Value), results);
+    });
 
     static KeyValuePair<string, object> ReadParameter(byte[] p, ref int pos)
     {

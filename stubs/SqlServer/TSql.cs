@@ -62,8 +62,13 @@ static class TSql
             var g = update.Groups;
             s = $"UPDATE {g[1]} AS {g[3]} SET {g[2]} FROM {g[4]} AS {g[5]} WHERE ({g[6]}) AND ({g[7]})";
         }
-        if (Regex.IsMatch(s, @"^\s*CREATE\s+TABLE\b", I))
+        Match table = Regex.Match(s, @"^\s*CREATE\s+TABLE\s+(\w+)", I);
+        if (table.Success)
         {
+            // An identity seeded above 1 starts there.
+            Match seed = Regex.Match(s, @"\bIDENTITY\s*\(\s*(\d+)", I);
+            if (seed.Success && long.Parse(seed.Groups[1].Value) > 1)
+                s += $"; INSERT INTO sqlite_sequence (name, seq) VALUES ('{table.Groups[1]}', {long.Parse(seed.Groups[1].Value) - 1})";
             s = Regex.Replace(s, @"\b(big)?int\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", I);
             s = Regex.Replace(s, @"\(\s*max\s*\)", "", I);
             // NUMERIC, so that the computed column compares equal to a number sent as text, as in SQL Server.

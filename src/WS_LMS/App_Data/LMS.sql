@@ -134,8 +134,9 @@ CREATE TABLE inv_Payment (
     Created_By nvarchar(100), Invoice_Number nvarchar(50), Created_Date datetime
 )
 GO
+-- Numbered apart from the quotations: the invoice register holds both under quot_no.
 CREATE TABLE Invoice_Manual (
-    invoice_no int IDENTITY(1,1) PRIMARY KEY,
+    invoice_no int IDENTITY(100001,1) PRIMARY KEY,
     ID AS (invoice_no),
     CUSTOMER_NAME nvarchar(200), CUSTOMER_ADDRESS nvarchar(500), CUSTOMER_VATNO nvarchar(50), DESCRIPTION nvarchar(max),
     REMARK nvarchar(500), AMOUNT decimal(18,2), QUANTITY decimal(18,2), TOTAL decimal(18,2), PAYMENT_MODE nvarchar(50),
@@ -377,7 +378,7 @@ GO
 CREATE PROCEDURE Get_vehdetById @IdType nvarchar(10), @SearchId nvarchar(100)
 AS
 SELECT d.* FROM v_vehicle_entry_details d
-WHERE (@IdType = 1 AND d.entry_no = @SearchId) OR (@IdType = 2 AND d.quot_no = @SearchId)
+WHERE (@IdType = 1 AND CAST(d.entry_no AS nvarchar(50)) = @SearchId) OR (@IdType = 2 AND CAST(d.quot_no AS nvarchar(50)) = @SearchId)
    OR (@IdType = 3 AND d.plate_no = @SearchId) OR (@IdType = 4 AND d.chassis_no = @SearchId)
    OR (@IdType = 5 AND d.claim_number = @SearchId)
 GO
