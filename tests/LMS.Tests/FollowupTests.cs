@@ -17,11 +17,7 @@ public class FollowupTests
         string plate = Unique("FU"), user = Unique("u").Replace(" ", ""), insurer = Unique("i").Replace(" ", "");
         long entry = NewEntry(plate, "5");
         Number("INSERT_USER_PRIVILEGE", new { USERNAME = user, TYPE_ID = "1", VALUE_ID = "9" });
-        Number("INSERT_INSURANCE", new
-        {
-            l1name = "تأمين", l2name = "Insurer", VAT_NO = "", Eaddress = "", Aaddress = "", Mobile = "", Email = "", Username = insurer,
-            Password = "p", Building_No = "", Street_Name = "", District = "", City = "", Country = "", Postal_Code = "", Additional_No = "", Other_Buyer_Id = ""
-        });
+        Number("INSERT_INSURANCE", Insurance("Insurer", insurer, "p"));
         Assert.Equal(1, Number("INSERT_VEHICLE_FOLLOWUP", Followup(entry, "Called the customer")));
         Assert.Equal(1, Number("INSERT_VEHICLE_FOLLOWUP", Followup(entry, "Approval asked", insurer, "2")));
 

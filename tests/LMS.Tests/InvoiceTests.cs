@@ -71,12 +71,7 @@ public class InvoiceTests
     public void Manual_invoices_are_registered_unless_of_type_3_and_updated()
     {
         string tag = Unique("");
-        Number("INSERT_CUSTOMER", new
-        {
-            l1name = "عميل نقدي", l2name = "Cash" + tag, contact_info = "", Vat_No = "", Address = "", Contact_No = "", Contact_Name = "",
-            Building_No = "", Street_Name = "", District = "", City = "", Country = "", Postal_Code = "", Additional_No = "", Other_Buyer_Id = ""
-        });
-        string customer = Rows("GET_CUSTOMER").First(r => r["l2name"] == "Cash" + tag)["id"];
+        string customer = NewCustomer("Cash" + tag);
         long entry = NewEntry(Unique("MI"));
 
         long id = Number("INSERT_INVOICE_MANUAL", Manual("2", entry, customer));
@@ -92,7 +87,7 @@ public class InvoiceTests
 
         Assert.Equal(1, Number("UPDATE_INVOICE_MANUAL", Manual("2", entry, customer, "1150"), new { ID = id, DESCRIPTION = "Brake pads" }));
         var updated = Rows("GET_INVOICE_MANUAL").Single(r => r["ID"] == id.ToString());
-        Assert.Equal(("عميل نقدي", "Brake pads", DateTime.Now.ToString("dd/MM/yyyy")), (updated["CUSTOMER_NAME"], updated["DESCRIPTION"], updated["CREATE_DATE"]));
+        Assert.Equal(("عميل", "Brake pads", DateTime.Now.ToString("dd/MM/yyyy")), (updated["CUSTOMER_NAME"], updated["DESCRIPTION"], updated["CREATE_DATE"]));
     }
 
     [Fact]

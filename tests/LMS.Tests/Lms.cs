@@ -50,6 +50,27 @@ static class Lms
         Call(method, fields).Descendants("NewDataSet").Elements("Table")
             .Select(row => row.Elements().ToDictionary(c => c.Name.LocalName, c => c.Value)).ToList();
 
+    public static object Customer(string l2name, string City = "Riyadh") => new
+    {
+        l1name = "عميل", l2name, contact_info = "info", Vat_No = "310000000000003", Address = "Olaya", Contact_No = "0500000000",
+        Contact_Name = "Ali", Building_No = "12", Street_Name = "King Fahd", District = "Olaya", City, Country = "SA",
+        Postal_Code = "12211", Additional_No = "1234", Other_Buyer_Id = "700"
+    };
+
+    // A new customer, its id.
+    public static string NewCustomer(string l2name)
+    {
+        Number("INSERT_CUSTOMER", Customer(l2name));
+        return Rows("GET_CUSTOMER").First(r => r["l2name"] == l2name)["id"];
+    }
+
+    public static object Insurance(string l2name, string Username, string Password) => new
+    {
+        l1name = "تأمين", l2name, VAT_NO = "300000000000099", Eaddress = "Riyadh", Aaddress = "الرياض", Mobile = "0110000001",
+        Email = "claims@insurer.example", Username, Password, Building_No = "1", Street_Name = "Olaya", District = "Olaya",
+        City = "Riyadh", Country = "SA", Postal_Code = "12211", Additional_No = "1", Other_Buyer_Id = "1"
+    };
+
     public static object Entry(string plate, string status = "1") => new
     {
         entry_no = "", entry_date = Today, veh_brand_code = "1", veh_model_code = "1", veh_year = "2022",

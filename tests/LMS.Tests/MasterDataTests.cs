@@ -6,13 +6,6 @@ namespace LMS.Tests;
 // Jobs 1-7 and 9: the master tables that vehicle entries refer to.
 public class MasterDataTests
 {
-    static object Customer(string l2name, string City = "Riyadh") => new
-    {
-        l1name = "عميل", l2name, contact_info = "info", Vat_No = "310000000000003", Address = "Olaya", Contact_No = "0500000000",
-        Contact_Name = "Ali", Building_No = "12", Street_Name = "King Fahd", District = "Olaya", City, Country = "SA",
-        Postal_Code = "12211", Additional_No = "1234", Other_Buyer_Id = "700"
-    };
-
     static List<Dictionary<string, string>> Listed(string method, string tag) =>
         Rows(method).Where(r => r.GetValueOrDefault("l2name", "").EndsWith(tag)).ToList();
 
@@ -106,13 +99,6 @@ public class MasterDataTests
         Assert.Equal(1, Number("UPDATE_LOCATION_DELETE_STATUS", new { id, Status = 0 }));
         Assert.Equal(new[] { "Jeddah" + tag }, Listed("GET_LOCATION", tag).Select(r => r["l2name"]));
     }
-
-    static object Insurance(string l2name, string Username, string Password) => new
-    {
-        l1name = "تأمين", l2name, VAT_NO = "300000000000099", Eaddress = "Riyadh", Aaddress = "الرياض", Mobile = "0110000001",
-        Email = "claims@insurer.example", Username, Password, Building_No = "1", Street_Name = "Olaya", District = "Olaya",
-        City = "Riyadh", Country = "SA", Postal_Code = "12211", Additional_No = "1", Other_Buyer_Id = "1"
-    };
 
     [Fact]
     public void Insurance_companies_are_kept_with_their_sign_in()

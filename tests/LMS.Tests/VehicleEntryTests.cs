@@ -10,12 +10,7 @@ public class VehicleEntryTests
     public void Vehicle_entries_are_registered_updated_listed_and_deleted()
     {
         string tag = Unique("");
-        Number("INSERT_CUSTOMER", new
-        {
-            l1name = "عميل", l2name = "Owner" + tag, contact_info = "", Vat_No = "", Address = "", Contact_No = "", Contact_Name = "",
-            Building_No = "", Street_Name = "", District = "", City = "", Country = "", Postal_Code = "", Additional_No = "", Other_Buyer_Id = ""
-        });
-        string customer = Rows("GET_CUSTOMER").First(r => r["l2name"] == "Owner" + tag)["id"];
+        string customer = NewCustomer("Owner" + tag);
 
         long next = Number("GET_MAX_ID_VEHICLE_ENTRY");
         long first = NewEntry("AAA" + tag), second = NewEntry("BBB" + tag);
