@@ -103,11 +103,12 @@ static class TSql
         return s.Substring(0, select.Length) + string.Join(",", items) + s.Substring(end);
     }
 
+    static readonly Regex FunctionCall = new(@"\b(CONVERT|CAST|DATEADD|DATEDIFF)\s*\(", I);
+
     // CONVERT, CAST … AS date, DATEADD and DATEDIFF, innermost first.
     static string Functions(string s)
     {
-        const string pattern = @"\b(CONVERT|CAST|DATEADD|DATEDIFF)\s*\(";
-        Match m = Regex.Match(s, pattern, I);
+        Match m = FunctionCall.Match(s);
         while (m.Success)
         {
             int open = m.Index + m.Length - 1, close = Closing(s, open);
@@ -122,7 +123,7 @@ static class TSql
                 _ => throw new NotSupportedException("DATEDIFF " + args[0])
             };
             s = s.Substring(0, m.Index) + replacement + s.Substring(close + 1);
-            m = new Regex(pattern, I).Match(s, m.Index + replacement.Length);
+            m = FunctionCall.Match(s, m.Index + replacement.Length);
         }
         return s;
     }
