@@ -71,6 +71,8 @@ static class TSql
                 s += $"; INSERT INTO sqlite_sequence (name, seq) VALUES ('{table.Groups[1]}', {long.Parse(seed.Groups[1].Value) - 1})";
             s = Regex.Replace(s, @"\b(big)?int\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", I);
             s = Regex.Replace(s, @"\(\s*max\s*\)", "", I);
+            // SQL Server's default collation ignores case; SQLite's BINARY does not.
+            s = Regex.Replace(s, @"\bn?(var)?char\b(\s*\(\s*\d+\s*\))?", "$0 COLLATE NOCASE", I);
             // NUMERIC, so that the computed column compares equal to a number sent as text, as in SQL Server.
             s = Regex.Replace(s, @"([(,]\s*)(\w+)\s+AS\s*\(", "$1$2 NUMERIC GENERATED ALWAYS AS (", I);
         }
