@@ -31,7 +31,7 @@ namespace WS_LMS
             {
                 string querystring = @"SELECT  ED.Id, ED.Type_Id,  ED.File_name, ED.Description,  ED.Status,  ED.Entry_no, ED.Create_Date, ED.Create_By, 
                 DT.NAME  FROM Entry_Documents ED 
-                RIGHT JOIN Document_Types DT ON DT.ID=ED.Type_Id  WHERE entry_no=@entry_no";
+                RIGHT JOIN Document_Types DT ON DT.ID=ED.Type_Id  AND entry_no=@entry_no";
 
                 using (SqlConnection Con = new SqlConnection(strConn))
                 {

@@ -278,13 +278,14 @@ public int save_QrCode(string quot_no)
      {
      gross_amount = "0";
      }
-  string sql="INSERT INTO   veh_approval(  Spare_Parts, Labour, quot_no,  Other_Amount,  overall_discount, lump_sum, estimate_fees,  veh_entry_no,net_amount,Invoice_Number,Created_By,discount,depreciation,deduct_aftervat,gross_amount)\r\n\r\n     \r\n                        VALUES(@Spare_Parts, @Labour, @quot_no,  @Other_Amount,  @overall_discount, @lump_sum, @estimate_fees,  @veh_entry_no,@net_amount,@quot_no,@Created_By,@discount,@depreciation,@deduct_aftervat,@gross_amount)";
+  string sql="INSERT INTO   veh_approval(  Spare_Parts, Labour, quot_no,  Other_Amount, excess_deductible, overall_discount, lump_sum, estimate_fees,  veh_entry_no,net_amount,Invoice_Number,Created_By,discount,depreciation,deduct_aftervat,gross_amount)\r\n\r\n     \r\n                        VALUES(@Spare_Parts, @Labour, @quot_no,  @Other_Amount, @excess_deductible, @overall_discount, @lump_sum, @estimate_fees,  @veh_entry_no,@net_amount,@quot_no,@Created_By,@discount,@depreciation,@deduct_aftervat,@gross_amount)";
      SqlCommand cmd = new SqlCommand(sql, myConnection.GetLMR());
 
               cmd.Parameters.AddWithValue("@Spare_Parts", Spare_Parts);
               cmd.Parameters.AddWithValue("@Labour", Labour);
          cmd.Parameters.AddWithValue("@quot_no", quot_no);
          cmd.Parameters.AddWithValue("@Other_Amount", Other_Amount);
+         cmd.Parameters.AddWithValue("@excess_deductible", excess_deductible);
          cmd.Parameters.AddWithValue("@overall_discount", overall_discount);
          cmd.Parameters.AddWithValue("@lump_sum", lump_sum);
          cmd.Parameters.AddWithValue("@estimate_fees", estimate_fees);
@@ -296,7 +297,6 @@ public int save_QrCode(string quot_no)
               cmd.Parameters.AddWithValue("@deduct_aftervat", deduct_aftervat);
               cmd.Parameters.AddWithValue("@gross_amount", gross_amount);
                   result = cmd.ExecuteNonQuery();
-                    myConnection.GetLMRClose();
        
                     if (result == 1)
                     {
@@ -314,6 +314,7 @@ public int save_QrCode(string quot_no)
                         var QRC = new QRCode();
                         QRC.save_QrCode(quot_no);
                     }
+                    myConnection.GetLMRClose();
         return result;
  }
 
@@ -389,7 +390,7 @@ public int save_QrCode(string quot_no)
                     result = cmd1.ExecuteNonQuery();
                     if (result == 0)
                     {
-                        SqlCommand cmd2 = new SqlCommand("update [invoice_entry]  set [invoice_date]=a.invoice_date ,[Total]= a.net_amount,Integration_amount= net_amount from [invoice_entry]  as i inner join veh_approval as a on i.quot_no=a.quot_no where i.quot_no=@quot_no", myConnection.GetLMR());
+                        SqlCommand cmd2 = new SqlCommand("update [invoice_entry]  set [invoice_date]=a.invoice_date ,[Total]= a.net_amount,Integration_amount= net_amount from [invoice_entry]  as i inner join veh_approval as a on i.quot_no=a.quot_no where i.quot_no=@quot_no", cmd1.Connection);
                         cmd2.Parameters.AddWithValue("@quot_no", quot_no);
                         result = cmd2.ExecuteNonQuery();
                         
@@ -569,7 +570,7 @@ public int save_QrCode(string quot_no)
             DataSet result = new DataSet();
             try 
             {
-                using (SqlCommand com = new SqlCommand("SELECT row_number() over (order by f.id DESC) as no,f.entry_no, f.description, f.entry_type, s.l1name status,f.created_by,CONVERT (varchar(131), f.create_date, 103) +' '+  CONVERT (varchar(131), f.create_date, 8) AS create_date FROM veh_followup f \r\n                            LEFT JOIN dbo.APP_TREE APP ON char(APP.ID)=F.User_List  LEFT JOIN dbo.USER_PRIVILEGE U on U.VALUE_ID=char(APP.ID) and U.Username=@username\r\n                                left join dbo.vehicle_status s on f.status = s.id\r\n                            WHERE      entry_no=@entry_no order by f.id DESC", myConnection.GetLMR())) 
+                using (SqlCommand com = new SqlCommand("SELECT row_number() over (order by f.id DESC) as no,f.entry_no, f.description, f.entry_type, s.l1name status,f.created_by,CONVERT (varchar(131), f.create_date, 103) +' '+  CONVERT (varchar(131), f.create_date, 8) AS create_date FROM veh_followup f \r\n                            INNER JOIN dbo.APP_TREE APP ON APP.ID=F.User_List  INNER JOIN dbo.USER_PRIVILEGE U on U.VALUE_ID=APP.ID and U.Username=@username\r\n                                left join dbo.vehicle_status s on f.status = s.id\r\n                            WHERE      entry_no=@entry_no order by f.id DESC", myConnection.GetLMR())) 
                 {
 
                     com.CommandType = CommandType.Text;

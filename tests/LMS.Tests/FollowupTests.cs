@@ -26,6 +26,7 @@ public class FollowupTests
         Assert.Equal("تحت الإصلاح", all[0]["status"]);
         Assert.Matches(@"^\d\d/\d\d/\d{4} \d\d:\d\d:\d\d$", all[0]["create_date"]);
         Assert.Equal(2, Rows("GET_VEHICLE_FOLLOWUP_BY_USER", new { entry_no = entry, username = user }).Count);
+        Assert.Empty(Rows("GET_VEHICLE_FOLLOWUP_BY_USER", new { entry_no = entry, username = "nobody" }));
         Assert.Equal(2, Number("GET_VEHICLE_FOLLOWUP_BY_USER_COUNT", new { entry_no = entry, username = user }));
         Assert.Equal(0, Number("GET_VEHICLE_FOLLOWUP_BY_USER_COUNT", new { entry_no = entry, username = "nobody" }));
         Assert.Equal("Approval asked", Assert.Single(Rows("GET_VEHICLE_FOLLOWUP_BY_INSURANCE_USER", new { entry_no = entry, username = insurer }))["description"]);

@@ -80,8 +80,9 @@ public class QuotationTests
         long entry = NewEntry(Unique("AP"));
         long quot = Number("INSERT_QUOTATION_ENTRY", Quotation(entry));
         Assert.Equal(0, Number("CHECK_QUOTATION_APPROVAL_ENTRY", new { quot_no = quot }));
-        long approval = Number("INSERT_VEHICLE_APPROVAL", Approval(quot.ToString(), entry));
+        long approval = Number("INSERT_VEHICLE_APPROVAL", Approval(quot.ToString(), entry), new { excess_deductible = "250" });
         Assert.Equal(1, Number("CHECK_QUOTATION_APPROVAL_ENTRY", new { quot_no = quot }));
+        Assert.Equal(250m, decimal.Parse(Assert.Single(Rows("GET_QUOTATION_APPROVAL_INFO", new { quot_no = quot }))["excess_deductible"]));
 
         Assert.Equal("1", Text("UPDATE_VEHICLE_APPROVAL", Approval(quot.ToString(), entry, net_amount: "2300"),
             new { excess_deductible = "500", discount_pcnt = "0", vat_percent = "15", vat_amount = "300" }));

@@ -21,6 +21,7 @@ public class UserTests
         var listed = Rows("GET_USER").Where(r => r["username"] == user || r["username"] == other).ToList();
         Assert.Equal(new[] { (user, "Active"), (other, "InActive") }, listed.Select(r => (r["username"], r["Status"])));
         Assert.Matches(@"^\d\d/\d\d/\d{4}$", listed[0]["Create_date"]);
+        Assert.All(listed, r => Assert.DoesNotContain("password", r.Keys));
 
         Assert.Equal(1, Number("UPDATE_USER", User(user, "pass2", Name: "Sara Ahmed")));
         var updated = Assert.Single(Rows("GET_USER_BY_USERNAME", new { username = user }));

@@ -134,7 +134,9 @@ public class VehicleEntryTests
 
         var document = Assert.Single(Rows("GET_VEHICLE_ENTRY_DOCUMENTS", new { entry_no }));
         Assert.Equal(("najm.pdf", "Najm" + tag), (document["File_name"], document["NAME"]));
-        Assert.Equal("najm.pdf", Assert.Single(Rows("GET_VEHICLE_ENTRY_DOCUMENTS_STATUS", new { entry_no }))["File_name"]);
+        var status = Rows("GET_VEHICLE_ENTRY_DOCUMENTS_STATUS", new { entry_no });
+        Assert.Equal(Rows("GET_DOCUMENTS_TYPE").Count, status.Count);
+        Assert.Equal("najm.pdf", status.Single(r => r.ContainsKey("File_name"))["File_name"]);
         Assert.Equal(type, Assert.Single(Rows("GET_VEHICLE_ENTRY_DOCUMENTS_BY_ID", new { Id = document["Id"] }))["Type_Id"]);
         var details = Rows("GET_VEHICLE_ENTRY_DOCUMENTS_DETAILS", new { entry_no });
         Assert.Equal(Rows("GET_DOCUMENTS_TYPE").Count, details.Count);

@@ -9,12 +9,13 @@ namespace WS_LMS
     public class myConnection
     {
         static string strConn = ConfigurationManager.ConnectionStrings["connection"].ToString();
+        [ThreadStatic]
         static SqlConnection sqlcon = new SqlConnection(ConfigurationManager.ConnectionStrings["connection"].ConnectionString);
 
         public static SqlConnection GetLMR()
         {
             string strConn = ConfigurationManager.ConnectionStrings["connection"].ToString();
-            SqlConnection sqlcon = new SqlConnection(ConfigurationManager.ConnectionStrings["connection"].ConnectionString);
+            sqlcon = new SqlConnection(ConfigurationManager.ConnectionStrings["connection"].ConnectionString);
 
             try
             {
@@ -27,13 +28,14 @@ namespace WS_LMS
             {
                 ex.Message.ToString();
                 WriteLog(ex.Message.ToString());
+                throw;
             }
 
             return sqlcon;
         }
         public static SqlConnection GetLMRClose()
         {
-            if (sqlcon.State == System.Data.ConnectionState.Open)
+            if (sqlcon != null && sqlcon.State == System.Data.ConnectionState.Open)
             {
                 try
                 {

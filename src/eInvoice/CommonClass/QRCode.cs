@@ -70,7 +70,8 @@ namespace WS_LMS.CommonClass
 
                         MemoryStream stream = new MemoryStream();
                         ZATCA_EInvoice codeGenerator = new ZATCA_EInvoice(seller, taxno, dateTime, totAmt, Taxamt);
-                        codeGenerator.ToQrCode().Save(stream, ImageFormat.Png);
+                        using (Bitmap qrImage = codeGenerator.ToQrCode())
+                            qrImage.Save(stream, ImageFormat.Png);
                         byte[] arrImage = new byte[stream.Length];
                         stream.Position = 0;
                         stream.Read(arrImage, 0, arrImage.Length);
@@ -81,13 +82,14 @@ namespace WS_LMS.CommonClass
                     }
                     catch (Exception ex)
                     {
-
+                        throw;
                     }
                 }
 
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
@@ -147,7 +149,8 @@ namespace WS_LMS.CommonClass
 
                         MemoryStream stream = new MemoryStream();
                         ZATCA_EInvoice codeGenerator = new ZATCA_EInvoice(seller, taxno, dateTime, totAmt, Taxamt);
-                        codeGenerator.ToQrCode().Save(stream, ImageFormat.Png);
+                        using (Bitmap qrImage = codeGenerator.ToQrCode())
+                            qrImage.Save(stream, ImageFormat.Png);
                         byte[] arrImage = new byte[stream.Length];
                         stream.Position = 0;
                         stream.Read(arrImage, 0, arrImage.Length);
@@ -158,13 +161,14 @@ namespace WS_LMS.CommonClass
                     }
                     catch (Exception ex)
                     {
-
+                        throw;
                     }
                 }
 
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
@@ -190,20 +194,22 @@ namespace WS_LMS.CommonClass
                         {
                             while (dr.Read())
                             {
-                                b64 = dr[0].ToString();
-                                if (dr[1] != DBNull.Value)
+                                b64 = new ZATCA_EInvoice(dr[0].ToString(), dr[1].ToString(), Convert.ToDateTime(dr[2]).ToString("yyyy-MM-dd'T'HH:mm:ss'Z'"), dr[3].ToString(), dr[4].ToString()).ToBase64();
+                                if (dr[5] != DBNull.Value)
                                 {
-                                    ImageExist = dr[1].ToString();
+                                    ImageExist = dr[5].ToString();
                                 }
                             }
                         }
                         catch (Exception ex)
                         {
+                            throw;
                         }
                         }
                     catch (SqlException Sqlex)
                     {
                         Sqlex.Message.ToString();
+                        throw;
                     }
 
                 }
@@ -228,8 +234,8 @@ namespace WS_LMS.CommonClass
                         QRCodeData qrCodeData = qrGenerator.CreateQrCode(b64, QRCodeGenerator.ECCLevel.Q);
                         QRCoder.QRCode qrCode = new QRCoder.QRCode(qrCodeData);
                         
-                        System.Drawing.Bitmap qrCodeImage = qrCode.GetGraphic(5);
-                        qrCodeImage.Save(mem, ImageFormat.Bmp);
+                        using (System.Drawing.Bitmap qrCodeImage = qrCode.GetGraphic(5))
+                            qrCodeImage.Save(mem, ImageFormat.Bmp);
 
                         byte[] arrImage = new byte[mem.Length];
                         mem.Position = 0;
@@ -242,11 +248,13 @@ namespace WS_LMS.CommonClass
                     catch (SqlException Sqlex)
                     {
                         Sqlex.Message.ToString();
+                        throw;
                     }
                 }
             }
             catch (Exception e)
             {
+                throw;
             }
         }
     }

@@ -431,7 +431,7 @@ namespace WS_LMS
             DataSet DS = new DataSet();
             try
             {
-                using (SqlCommand cmd = new SqlCommand(@"SELECT id, password, username, perm_group,  Name, Mobile_no, Email_address,CONVERT (varchar(20), Create_date, 103)  Create_date, Created_by,Case when status=1 Then 'Active' else 'InActive' end as Status FROM UserTable", myConnection.GetLMR()))
+                using (SqlCommand cmd = new SqlCommand(@"SELECT id, username, perm_group,  Name, Mobile_no, Email_address,CONVERT (varchar(20), Create_date, 103)  Create_date, Created_by,Case when status=1 Then 'Active' else 'InActive' end as Status FROM UserTable", myConnection.GetLMR()))
                 {
 
                     cmd.CommandType = CommandType.Text;
