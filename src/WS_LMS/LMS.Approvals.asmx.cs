@@ -262,9 +262,9 @@ public int save_QrCode(string quot_no)
    {
        SqlCommand cmd = new SqlCommand("SELECT   count (*) EXIST FROM veh_approval\r\n                    WHERE quot_no=@quot_no", myConnection.GetLMR());
        cmd.Parameters.AddWithValue("@quot_no", quot_no);
-       int insertresult = int.Parse(cmd.ExecuteScalar().ToString());
+       int result = int.Parse(cmd.ExecuteScalar().ToString());
        myConnection.GetLMRClose();
-       return insertresult;
+       return result;
    }
 
 

@@ -320,7 +320,7 @@ namespace WS_LMS
 
             try
             {
-                string RecNamber = "";
+                string RecNumber = "";
                 entry_date = Convert.ToDateTime(entry_date).ToString("yyyy-MM-dd");
                 string sql = "INSERT INTO trans(" +
 
@@ -393,7 +393,7 @@ namespace WS_LMS
                                 while (sqlReader.Read())
                                 {
 
-                                    RecNamber = sqlReader[0].ToString() + "|"+sqlReader[1].ToString();
+                                    RecNumber = sqlReader[0].ToString() + "|"+sqlReader[1].ToString();
                                 }
                             }
                         }
@@ -406,7 +406,7 @@ namespace WS_LMS
 
 
                 }
-                return RecNamber;
+                return RecNumber;
             }
             catch (Exception es)
             {

@@ -537,13 +537,13 @@ namespace WS_LMS
             using (SqlCommand myCommand = new SqlCommand(@"INSERT INTO USER_PRIVILEGE( USERNAME, TYPE_ID, VALUE_ID)
                         VALUES( @USERNAME, @TYPE_ID,@VALUE_ID)", myConnection.GetLMR()))
             {
-                SqlParameter[] prmConcatString = {
+                SqlParameter[] parameters = {
                     new SqlParameter("USERNAME",USERNAME),
                     new SqlParameter("TYPE_ID",TYPE_ID),
                     new SqlParameter("VALUE_ID",VALUE_ID)
                 };
 
-                myCommand.Parameters.AddRange(prmConcatString);
+                myCommand.Parameters.AddRange(parameters);
                 return_value = myCommand.ExecuteNonQuery();
 
             }

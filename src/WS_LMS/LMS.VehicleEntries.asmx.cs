@@ -27,18 +27,18 @@ namespace WS_LMS
         {
 
             int returnValue = 0;
-            string queryInsert = "INSERT INTO Attachment( Title,Atitle,File_Path,Create_date,Entry_No,Image_Path)\r\n     \r\n                        VALUES(@Title,@Atitle,@File_Path,SYSDATETIME(),@Entry_No,@Image_Path)";
+            string query = "INSERT INTO Attachment( Title,Atitle,File_Path,Create_date,Entry_No,Image_Path)\r\n     \r\n                        VALUES(@Title,@Atitle,@File_Path,SYSDATETIME(),@Entry_No,@Image_Path)";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@Title", Title);
-                    cmdIns.Parameters.AddWithValue("@Atitle", Atitle);
-                    cmdIns.Parameters.AddWithValue("@File_Path", File_Path);
-                    cmdIns.Parameters.AddWithValue("@Entry_No", Entry_No);
-                    cmdIns.Parameters.AddWithValue("@Image_Path", Image_Path);
-                    returnValue = cmdIns.ExecuteNonQuery();
+                    cmd.Parameters.AddWithValue("@Title", Title);
+                    cmd.Parameters.AddWithValue("@Atitle", Atitle);
+                    cmd.Parameters.AddWithValue("@File_Path", File_Path);
+                    cmd.Parameters.AddWithValue("@Entry_No", Entry_No);
+                    cmd.Parameters.AddWithValue("@Image_Path", Image_Path);
+                    returnValue = cmd.ExecuteNonQuery();
                 }
                 myConnection.GetLMRClose();
 
@@ -51,14 +51,14 @@ namespace WS_LMS
         {
 
             int returnValue = 0;
-            string queryInsert = "DELETE FROM  Attachment WHERE id=@id";
+            string query = "DELETE FROM  Attachment WHERE id=@id";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@id", id);
-                    returnValue = cmdIns.ExecuteNonQuery();
+                    cmd.Parameters.AddWithValue("@id", id);
+                    returnValue = cmd.ExecuteNonQuery();
                 }
                 myConnection.GetLMRClose();
 
@@ -72,14 +72,14 @@ namespace WS_LMS
             DataSet ds = new DataSet();
             try
             {
-                string queryInsert = "SELECT  id,Title,Atitle,File_Path,Create_date,Entry_No,Image_Path FROM Attachment WHERE Entry_No=@Entry_No";
+                string query = "SELECT  id,Title,Atitle,File_Path,Create_date,Entry_No,Image_Path FROM Attachment WHERE Entry_No=@Entry_No";
                 using (SqlConnection cmdconn = new SqlConnection(strConn))
                 {
                     cmdconn.Open();
-                    using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                    using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                     {
-                        SqlDataAdapter da = new SqlDataAdapter(cmdIns);
-                        cmdIns.Parameters.AddWithValue("@Entry_No", Entry_No);
+                        SqlDataAdapter da = new SqlDataAdapter(cmd);
+                        cmd.Parameters.AddWithValue("@Entry_No", Entry_No);
                         ds = new DataSet();
                         da.Fill(ds);
                         da.Dispose();
@@ -247,47 +247,47 @@ namespace WS_LMS
         [WebMethod(Description = "GET_MAX_ID_VEHICLE_ENTRY")]
         public int GET_MAX_ID_VEHICLE_ENTRY()
         {
-            int countUser = 0;
-            string queryInsert = "SELECT   MAX (entry_no)+1 EXIST\r\n                    FROM dbo.vehicle_entry";
+            int returnValue = 0;
+            string query = "SELECT   MAX (entry_no)+1 EXIST\r\n                    FROM dbo.vehicle_entry";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    if (cmdIns.ExecuteScalar() != DBNull.Value)
+                    if (cmd.ExecuteScalar() != DBNull.Value)
                     {
-                        countUser = int.Parse(cmdIns.ExecuteScalar().ToString());
+                        returnValue = int.Parse(cmd.ExecuteScalar().ToString());
                     }
                     else
                     {
-                        countUser = GET_MAX_ID_VEHICLE_ENTRY_BY_ENTRY_TYPE();
+                        returnValue = GET_MAX_ID_VEHICLE_ENTRY_BY_ENTRY_TYPE();
                     }
 
 
                 }
                 myConnection.GetLMRClose();
-                return countUser;
+                return returnValue;
             }
         }
 
         [WebMethod(Description = "GET_MAX_ID_VEHICLE_ENTRY_BY_ENTRY_TYPE")]
         public int GET_MAX_ID_VEHICLE_ENTRY_BY_ENTRY_TYPE()
         {
-            int countUser = 0;
-            string queryInsert = "SELECT   Start_NO\r\n                    FROM dbo.Entry_type WHERE id=1";
+            int returnValue = 0;
+            string query = "SELECT   Start_NO\r\n                    FROM dbo.Entry_type WHERE id=1";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    if (cmdIns.ExecuteScalar() != DBNull.Value)
+                    if (cmd.ExecuteScalar() != DBNull.Value)
                     {
-                        countUser = int.Parse(cmdIns.ExecuteScalar().ToString());
+                        returnValue = int.Parse(cmd.ExecuteScalar().ToString());
                     }
 
                 }
             myConnection.GetLMRClose();
-                return countUser;
+                return returnValue;
             }
     }
 
@@ -295,17 +295,17 @@ namespace WS_LMS
         [WebMethod(Description = "CHECK_EXIST_FILE_PATH")]
         public int CHECK_EXIST_FILE_PATH(string File_Path)
         {
-            int countUser = 0;
-            string queryInsert = "SELECT   count (*) EXIST FROM Attachment\r\n                    WHERE File_Path=@File_Path";
+            int returnValue = 0;
+            string query = "SELECT   count (*) EXIST FROM Attachment\r\n                    WHERE File_Path=@File_Path";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@File_Path", File_Path);
-                    countUser = int.Parse(cmdIns.ExecuteScalar().ToString());
+                    cmd.Parameters.AddWithValue("@File_Path", File_Path);
+                    returnValue = int.Parse(cmd.ExecuteScalar().ToString());
                 }
-                return countUser;
+                return returnValue;
             }
         }
 
@@ -320,11 +320,11 @@ namespace WS_LMS
                 quot_no = returnValue.ToString();
                 int row = 0;
                 
-                string queryInsert = "INSERT INTO dbo.quotation_entry\r\n           (quot_date\r\n           ,quot_company\r\n           ,veh_entry_no\r\n           ,discount\r\n           ,part_no\r\n           ,qty\r\n           ,price\r\n           ,estimate_fees\r\n           ,labour\r\n           ,repair_duration\r\n           ,spare_parts\r\n           ,Other_Amount\r\n           ,lump_sum\r\n           ,overall_discount\r\n           ,row_no\r\n          ,created_by\r\n          )\r\n     VALUES\r\n           (@quot_date\r\n           ,@quot_company\r\n           ,@veh_entry_no\r\n           ,@discount\r\n           ,@part_no\r\n           ,@qty\r\n           ,@price\r\n           ,@estimate_fees\r\n           ,@labour\r\n           ,@repair_duration\r\n           ,@spare_parts\r\n           ,@Other_Amount\r\n           ,@lump_sum\r\n           ,@overall_discount\r\n           ,-1\r\n          ,@created_by\r\n           );SELECT SCOPE_IDENTITY()";
+                string query = "INSERT INTO dbo.quotation_entry\r\n           (quot_date\r\n           ,quot_company\r\n           ,veh_entry_no\r\n           ,discount\r\n           ,part_no\r\n           ,qty\r\n           ,price\r\n           ,estimate_fees\r\n           ,labour\r\n           ,repair_duration\r\n           ,spare_parts\r\n           ,Other_Amount\r\n           ,lump_sum\r\n           ,overall_discount\r\n           ,row_no\r\n          ,created_by\r\n          )\r\n     VALUES\r\n           (@quot_date\r\n           ,@quot_company\r\n           ,@veh_entry_no\r\n           ,@discount\r\n           ,@part_no\r\n           ,@qty\r\n           ,@price\r\n           ,@estimate_fees\r\n           ,@labour\r\n           ,@repair_duration\r\n           ,@spare_parts\r\n           ,@Other_Amount\r\n           ,@lump_sum\r\n           ,@overall_discount\r\n           ,-1\r\n          ,@created_by\r\n           );SELECT SCOPE_IDENTITY()";
                 using (SqlConnection cmdconn = new SqlConnection(strConn))
                 {
                     cmdconn.Open();
-                    using (SqlCommand cmd = new SqlCommand(queryInsert, cmdconn))
+                    using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                     {
                         cmd.Parameters.AddWithValue("@quot_date", quot_date);
                         cmd.Parameters.AddWithValue("@quot_company", quot_company);
@@ -358,13 +358,13 @@ namespace WS_LMS
         public int UPDATE_QUOTATION_ENTRY(string quot_no,  string quot_date, string quot_company, string veh_entry_no, string discount, string description,
             string price, string estimate_fees, string labour, string spare_parts, string repair_duration, string Other_Amount,string created_by,string lump_sum)
         {
-            string queryInsert = "UPDATE  dbo.quotation_entry\r\n            SET \r\n            \r\n            quot_date=@quot_date\r\n           ,quot_company=@quot_company\r\n           ,discount=@discount\r\n           ,price=@price\r\n            ,lump_sum=@lump_sum\r\n           ,estimate_fees=@estimate_fees\r\n           ,labour=@labour\r\n           ,spare_parts=@spare_parts\r\n           ,repair_duration=@repair_duration\r\n           ,Other_Amount=@Other_Amount,created_by=@created_by\r\n            WHERE quot_no=@quot_no";
+            string query = "UPDATE  dbo.quotation_entry\r\n            SET \r\n            \r\n            quot_date=@quot_date\r\n           ,quot_company=@quot_company\r\n           ,discount=@discount\r\n           ,price=@price\r\n            ,lump_sum=@lump_sum\r\n           ,estimate_fees=@estimate_fees\r\n           ,labour=@labour\r\n           ,spare_parts=@spare_parts\r\n           ,repair_duration=@repair_duration\r\n           ,Other_Amount=@Other_Amount,created_by=@created_by\r\n            WHERE quot_no=@quot_no";
             int returnValue = 0;
             
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmd = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
                    
                         cmd.Parameters.AddWithValue("@quot_no", quot_no);
@@ -393,14 +393,14 @@ namespace WS_LMS
         public int UPDATE_TOTAL_LOSS(string entry_no, int val1)
         {
             int returnValue = 0;
-            string queryInsert = "UPDATE  dbo.vehicle_entry SET status=9,  Total_Loss=" + val1 + " WHERE entry_no=@entry_no";
+            string query = "UPDATE  dbo.vehicle_entry SET status=9,  Total_Loss=" + val1 + " WHERE entry_no=@entry_no";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@entry_no", entry_no);
-                    returnValue = cmdIns.ExecuteNonQuery();
+                    cmd.Parameters.AddWithValue("@entry_no", entry_no);
+                    returnValue = cmd.ExecuteNonQuery();
                 }
                 myConnection.GetLMRClose();
                 return returnValue;
@@ -411,15 +411,15 @@ namespace WS_LMS
         public int UPDATE_CUSTOMER_FEEDBACK(string entry_no, string Customer_Feedback)
         {
             int returnValue = 0;
-            string queryInsert = "UPDATE  dbo.vehicle_entry SET Customer_Feedback=@Customer_Feedback WHERE entry_no=@entry_no";
+            string query = "UPDATE  dbo.vehicle_entry SET Customer_Feedback=@Customer_Feedback WHERE entry_no=@entry_no";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@entry_no", entry_no);
-                    cmdIns.Parameters.AddWithValue("@Customer_Feedback", Customer_Feedback);
-                    returnValue = cmdIns.ExecuteNonQuery();
+                    cmd.Parameters.AddWithValue("@entry_no", entry_no);
+                    cmd.Parameters.AddWithValue("@Customer_Feedback", Customer_Feedback);
+                    returnValue = cmd.ExecuteNonQuery();
                 }
                 myConnection.GetLMRClose();
             }
@@ -430,15 +430,15 @@ namespace WS_LMS
         public int UPDATE_OTHER_DESC(string quot_no, string Other_desc)
         {
             int returnValue = 0;
-            string queryInsert = "UPDATE  dbo.quotation_entry SET Other_desc=@Other_desc WHERE quot_no=@quot_no";
+            string query = "UPDATE  dbo.quotation_entry SET Other_desc=@Other_desc WHERE quot_no=@quot_no";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@quot_no", quot_no);
-                    cmdIns.Parameters.AddWithValue("@Other_desc", Other_desc);
-                    returnValue = cmdIns.ExecuteNonQuery();
+                    cmd.Parameters.AddWithValue("@quot_no", quot_no);
+                    cmd.Parameters.AddWithValue("@Other_desc", Other_desc);
+                    returnValue = cmd.ExecuteNonQuery();
                 }
                 myConnection.GetLMRClose();
                 return returnValue;
@@ -448,18 +448,18 @@ namespace WS_LMS
         [WebMethod(Description = "UPDATE_VEHICLE_QUOTATION_FOLLOUP_DATE")]
         public int UPDATE_VEHICLE_QUOTATION_FOLLOUP_DATE(string quot_no, string Followup_date)
         {
-            string queryInsert = "UPDATE  dbo.quotation_entry SET  Followup_date=@Followup_date WHERE quot_no=@quot_no";
+            string query = "UPDATE  dbo.quotation_entry SET  Followup_date=@Followup_date WHERE quot_no=@quot_no";
             int returnValue = 0;
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
 
-                    cmdIns.Parameters.AddWithValue("@quot_no", quot_no);
-                    cmdIns.Parameters.AddWithValue("@Followup_date", Followup_date);
+                    cmd.Parameters.AddWithValue("@quot_no", quot_no);
+                    cmd.Parameters.AddWithValue("@Followup_date", Followup_date);
 
-                    returnValue = cmdIns.ExecuteNonQuery();
+                    returnValue = cmd.ExecuteNonQuery();
                 }
                 myConnection.GetLMRClose();
                 return returnValue;
@@ -474,21 +474,21 @@ namespace WS_LMS
             int returnValue = 0;
             try
             {
-                string queryInsert = "INSERT INTO Quotation_item( veh_entry_no,quotation_no,sno,PART_NO,item_name,quantity,price,status,total)\r\n     \r\n                        VALUES(@entry_no,@quot_no,@no,@part_no,@item,@qty,@price,1, @total)";
+                string query = "INSERT INTO Quotation_item( veh_entry_no,quotation_no,sno,PART_NO,item_name,quantity,price,status,total)\r\n     \r\n                        VALUES(@entry_no,@quot_no,@no,@part_no,@item,@qty,@price,1, @total)";
                 using (SqlConnection cmdconn = new SqlConnection(strConn))
                 {
                     cmdconn.Open();
-                    using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                    using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                     {
-                        cmdIns.Parameters.AddWithValue("@entry_no", entry_no);
-                        cmdIns.Parameters.AddWithValue("@quot_no", quot_no);
-                        cmdIns.Parameters.AddWithValue("@no", no);
-                        cmdIns.Parameters.AddWithValue("@part_no", part_no);
-                        cmdIns.Parameters.AddWithValue("@item", item);
-                        cmdIns.Parameters.AddWithValue("@qty", qty);
-                        cmdIns.Parameters.AddWithValue("@price", price);
-                         cmdIns.Parameters.AddWithValue("@total", total);
-                        returnValue = cmdIns.ExecuteNonQuery();
+                        cmd.Parameters.AddWithValue("@entry_no", entry_no);
+                        cmd.Parameters.AddWithValue("@quot_no", quot_no);
+                        cmd.Parameters.AddWithValue("@no", no);
+                        cmd.Parameters.AddWithValue("@part_no", part_no);
+                        cmd.Parameters.AddWithValue("@item", item);
+                        cmd.Parameters.AddWithValue("@qty", qty);
+                        cmd.Parameters.AddWithValue("@price", price);
+                         cmd.Parameters.AddWithValue("@total", total);
+                        returnValue = cmd.ExecuteNonQuery();
                     }
                     myConnection.GetLMRClose();
                 }
@@ -505,15 +505,15 @@ namespace WS_LMS
         public int DELETE_SPAREPARTS_AMOUNT(string entry_no, string quot_no)
         {
             int returnValue = 0;
-            string queryInsert = "DELETE FROM Quotation_item WHERE VEH_ENTRY_NO= @entry_no AND QUOTATION_NO=@quot_no  ";
+            string query = "DELETE FROM Quotation_item WHERE VEH_ENTRY_NO= @entry_no AND QUOTATION_NO=@quot_no  ";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@entry_no", entry_no);
-                    cmdIns.Parameters.AddWithValue("@quot_no", quot_no);
-                    returnValue = cmdIns.ExecuteNonQuery();
+                    cmd.Parameters.AddWithValue("@entry_no", entry_no);
+                    cmd.Parameters.AddWithValue("@quot_no", quot_no);
+                    returnValue = cmd.ExecuteNonQuery();
                 }
                 myConnection.GetLMRClose();
                 return returnValue;
@@ -529,17 +529,17 @@ namespace WS_LMS
         {
 
             int returnValue = 0;
-            string queryInsert = "INSERT INTO Other_Amounts( Amount,Entry_No,Remarks,quot_no)\r\n     \r\n                        VALUES(@Amount,@Entry_No,@Remarks,@quot_no)";
+            string query = "INSERT INTO Other_Amounts( Amount,Entry_No,Remarks,quot_no)\r\n     \r\n                        VALUES(@Amount,@Entry_No,@Remarks,@quot_no)";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@Amount", Amount);
-                    cmdIns.Parameters.AddWithValue("@Entry_No", Entry_No);
-                    cmdIns.Parameters.AddWithValue("@Remarks", Remarks);
-                    cmdIns.Parameters.AddWithValue("@quot_no", quot_no);
-                    returnValue = cmdIns.ExecuteNonQuery();
+                    cmd.Parameters.AddWithValue("@Amount", Amount);
+                    cmd.Parameters.AddWithValue("@Entry_No", Entry_No);
+                    cmd.Parameters.AddWithValue("@Remarks", Remarks);
+                    cmd.Parameters.AddWithValue("@quot_no", quot_no);
+                    returnValue = cmd.ExecuteNonQuery();
                 }
                 myConnection.GetLMRClose();
                 return returnValue;
@@ -552,17 +552,17 @@ namespace WS_LMS
         {
 
             int returnValue = 0;
-            string queryInsert = "UPDATE Other_Amounts SET  Approved_Amount=@Approved_Amount WHERE id=@id";
+            string query = "UPDATE Other_Amounts SET  Approved_Amount=@Approved_Amount WHERE id=@id";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@id", id);
-                    cmdIns.Parameters.AddWithValue("@Approved_Amount", Approved_Amount);
+                    cmd.Parameters.AddWithValue("@id", id);
+                    cmd.Parameters.AddWithValue("@Approved_Amount", Approved_Amount);
 
                    
-                    returnValue = cmdIns.ExecuteNonQuery();
+                    returnValue = cmd.ExecuteNonQuery();
                 }
                 myConnection.GetLMRClose();
                 return returnValue;
@@ -575,15 +575,15 @@ namespace WS_LMS
         {
 
             int returnValue = 0;
-            string queryInsert = "DELETE FROM  Other_Amounts WHERE Remarks=@Remarks AND quot_no=@quot_no";
+            string query = "DELETE FROM  Other_Amounts WHERE Remarks=@Remarks AND quot_no=@quot_no";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@quot_no", quot_no);
-                    cmdIns.Parameters.AddWithValue("@Remarks", Remarks);
-                    returnValue = cmdIns.ExecuteNonQuery();
+                    cmd.Parameters.AddWithValue("@quot_no", quot_no);
+                    cmd.Parameters.AddWithValue("@Remarks", Remarks);
+                    returnValue = cmd.ExecuteNonQuery();
                 }
                 myConnection.GetLMRClose();
                 return returnValue;
@@ -594,68 +594,68 @@ namespace WS_LMS
         [WebMethod(Description = "CHECK_EXIST_FILE_PATH")]
         public int CHECK_EXIST_REMARKS(string Remarks, string quot_no)
         {
-            int countUser = 0;
-            string queryInsert = "SELECT   count (*) EXIST FROM Other_Amounts\r\n                    WHERE Remarks=@Remarks AND quot_no=@quot_no";
+            int returnValue = 0;
+            string query = "SELECT   count (*) EXIST FROM Other_Amounts\r\n                    WHERE Remarks=@Remarks AND quot_no=@quot_no";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@Remarks", Remarks);
-                    cmdIns.Parameters.AddWithValue("@quot_no", quot_no);
-                    countUser = int.Parse(cmdIns.ExecuteScalar().ToString());
+                    cmd.Parameters.AddWithValue("@Remarks", Remarks);
+                    cmd.Parameters.AddWithValue("@quot_no", quot_no);
+                    returnValue = int.Parse(cmd.ExecuteScalar().ToString());
                 }
                myConnection.GetLMRClose();
-                return countUser;
+                return returnValue;
             }
         }
 
         [WebMethod(Description = "GET_MAX_ID_QUOTATION_ENTRY")]
         public int GET_MAX_ID_QUOTATION_ENTRY()
         {
-            int countUser = 0;
-            string queryInsert = "SELECT   MAX (quot_no)+1 EXIST\r\n                    FROM dbo.quotation_entry";
+            int returnValue = 0;
+            string query = "SELECT   MAX (quot_no)+1 EXIST\r\n                    FROM dbo.quotation_entry";
 
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
                     
                     
-                    if (cmdIns.ExecuteScalar() != DBNull.Value)
+                    if (cmd.ExecuteScalar() != DBNull.Value)
                     {
-                        countUser = int.Parse(cmdIns.ExecuteScalar().ToString());
+                        returnValue = int.Parse(cmd.ExecuteScalar().ToString());
                     }
                     else
                     {
-                        countUser = GET_MAX_ID_VEHICLE_QUOTATION_BY_ENTRY_TYPE();
+                        returnValue = GET_MAX_ID_VEHICLE_QUOTATION_BY_ENTRY_TYPE();
                     }
 
                 }
                 myConnection.GetLMRClose();
             }
-            return countUser;
+            return returnValue;
         }
 
         [WebMethod(Description = "GET_MAX_ID_VEHICLE_QUOTATION_BY_ENTRY_TYPE")]
         public int GET_MAX_ID_VEHICLE_QUOTATION_BY_ENTRY_TYPE()
         {
-            int countUser = 0;
-            string queryInsert = "SELECT   Start_NO\r\n                    FROM dbo.Entry_type WHERE id=2";
+            int returnValue = 0;
+            string query = "SELECT   Start_NO\r\n                    FROM dbo.Entry_type WHERE id=2";
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    if (cmdIns.ExecuteScalar() != DBNull.Value)
+                    if (cmd.ExecuteScalar() != DBNull.Value)
                     {
-                        countUser = int.Parse(cmdIns.ExecuteScalar().ToString());
+                        returnValue = int.Parse(cmd.ExecuteScalar().ToString());
                     }
 
                 }
                 myConnection.GetLMRClose();
-                return countUser;
+                return returnValue;
             }
         }
         [WebMethod(Description = "CHECK_QUOTATION_ENTRY")]
@@ -663,23 +663,23 @@ namespace WS_LMS
         {
             try
             {
-                int countUser = 0;
+                int returnValue = 0;
                 if (quot_no == null || quot_no =="")
                 {
                     quot_no = "-1";
 
                 }
-                string queryInsert = "SELECT quot_no  FROM quotation_entry\r\n                    WHERE veh_entry_no=@quot_no";
+                string query = "SELECT quot_no  FROM quotation_entry\r\n                    WHERE veh_entry_no=@quot_no";
                 using (SqlConnection cmdconn = new SqlConnection(strConn))
                 {
                     cmdconn.Open();
-                    using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                    using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                     {
-                        cmdIns.Parameters.AddWithValue("@quot_no", quot_no);
-                        countUser = int.Parse(cmdIns.ExecuteScalar().ToString());
+                        cmd.Parameters.AddWithValue("@quot_no", quot_no);
+                        returnValue = int.Parse(cmd.ExecuteScalar().ToString());
                     }
                     myConnection.GetLMRClose();
-                    return countUser;
+                    return returnValue;
                 }
             }
             catch (Exception )
@@ -693,50 +693,50 @@ namespace WS_LMS
         [WebMethod(Description = "CHECK_USER_ACCESS")]
         public int CHECK_USER_ACCESS(string username, string password)
         {
-            int countUser = 0;
-            string queryInsert = "SELECT   count (*) EXIST FROM UserTable\r\n                    WHERE password=@password AND username=@username";
+            int returnValue = 0;
+            string query = "SELECT   count (*) EXIST FROM UserTable\r\n                    WHERE password=@password AND username=@username";
 
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@username", username);
-                    cmdIns.Parameters.AddWithValue("@password", password);
-                    countUser = int.Parse(cmdIns.ExecuteScalar().ToString());
+                    cmd.Parameters.AddWithValue("@username", username);
+                    cmd.Parameters.AddWithValue("@password", password);
+                    returnValue = int.Parse(cmd.ExecuteScalar().ToString());
                 }
                 myConnection.GetLMRClose();
-                return countUser;
+                return returnValue;
             }
         }
 
         [WebMethod(Description = "CHECK_INSURANCE_ACCESS")]
         public int CHECK_INSURANCE_ACCESS(string username, string password)
         {
-            int countUser = 0;
-            string queryInsert = "SELECT   id FROM dbo.insurance_company\r\n                    WHERE password=@password AND username=@username";
+            int returnValue = 0;
+            string query = "SELECT   id FROM dbo.insurance_company\r\n                    WHERE password=@password AND username=@username";
 
             using (SqlConnection cmdconn = new SqlConnection(strConn))
             {
                 cmdconn.Open();
-                using (SqlCommand cmdIns = new SqlCommand(queryInsert, cmdconn))
+                using (SqlCommand cmd = new SqlCommand(query, cmdconn))
                 {
-                    cmdIns.Parameters.AddWithValue("@username", username);
-                    cmdIns.Parameters.AddWithValue("@password", password);
+                    cmd.Parameters.AddWithValue("@username", username);
+                    cmd.Parameters.AddWithValue("@password", password);
 
-                    object insuranceId = cmdIns.ExecuteScalar();
+                    object insuranceId = cmd.ExecuteScalar();
                     if (insuranceId != null && insuranceId != DBNull.Value)
                     {
-                        countUser = int.Parse(insuranceId.ToString());
+                        returnValue = int.Parse(insuranceId.ToString());
                     }
 
                     else
                     {
-                        countUser = 0;
+                        returnValue = 0;
                     }
                 }
                 myConnection.GetLMRClose();
-                return countUser;
+                return returnValue;
             }
         }
 

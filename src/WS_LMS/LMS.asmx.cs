@@ -117,9 +117,9 @@ namespace WS_LMS
                 return result;
             }
         }
-        #endregion "UPDATE_INSURANCE"
+        #endregion "UPDATE_INSURANCE_DELETE_STATUS"
 
-        #region "GET_MAX_ID_VEH_MODEL"
+        #region "GET_MAX_ID_INSURANCE"
         public int GET_MAX_ID_INSURANCE()
         {
             int id = 0;
@@ -128,16 +128,16 @@ namespace WS_LMS
             using (SqlConnection objCon = new SqlConnection(strConn))
             {
                 objCon.Open();
-                using (SqlCommand objCommnad = new SqlCommand(strSelect, objCon))
+                using (SqlCommand objCmd = new SqlCommand(strSelect, objCon))
                 {
-                    id = int.Parse(objCommnad.ExecuteScalar().ToString());
+                    id = int.Parse(objCmd.ExecuteScalar().ToString());
                 }
                 myConnection.GetLMRClose();
                 return id;
             }
         }
 
-        #endregion "GET_MAX_ID_VEH_MODEL"
+        #endregion "GET_MAX_ID_INSURANCE"
 
 
         #region "CHECK_EXIST_USERNAME_INSURANCE"
@@ -162,11 +162,11 @@ namespace WS_LMS
         }
         #endregion "CHECK_EXIST_USERNAME_INSURANCE"
 
-        #region "GET_LOCATION_BY_ID"
+        #region "GET_INSURANCE_BY_ID"
         [WebMethod(Description = "GET_LOCATION_BY_ID")]
         public DataSet GET_INSURANCE_BY_ID(string id)
         {
-            DataSet dsWordChangeLaungage = new DataSet();
+            DataSet sqlDataSet = new DataSet();
             try
             {
                 using (SqlCommand myCommand = new SqlCommand(@"SELECT  id, l1name, l2name,Mobile,Email,Username,Password, Street_Name, District, City, Country, Postal_Code, Additional_No, Other_Buyer_Id,  Building_No FROM insurance_company WHERE id=@id ORDER BY id",
@@ -175,8 +175,8 @@ namespace WS_LMS
                     myCommand.CommandType = CommandType.Text;
                     SqlDataAdapter myDa = new SqlDataAdapter(myCommand);
                     myCommand.Parameters.AddWithValue("id", id);
-                    dsWordChangeLaungage = new DataSet();
-                    myDa.Fill(dsWordChangeLaungage);
+                    sqlDataSet = new DataSet();
+                    myDa.Fill(sqlDataSet);
                     myCommand.Dispose();
                     myDa.Dispose();
                 }
@@ -190,15 +190,15 @@ namespace WS_LMS
             {
                 myConnection.GetLMRClose();
             }
-            return dsWordChangeLaungage;
+            return sqlDataSet;
         }
-        #endregion "GET_LOCATION_BY_ID"
+        #endregion "GET_INSURANCE_BY_ID"
 
-        #region "GET_LOCATION_BY_ID"
+        #region "GET_INSURANCE_BY_USERNAME"
         [WebMethod(Description = "GET_INSURANCE_BY_USERNAME")]
         public DataSet GET_INSURANCE_BY_USERNAME(string Username, string Password)
         {
-            DataSet dsWordChangeLaungage = new DataSet();
+            DataSet sqlDataSet = new DataSet();
             try
             {
                 using (SqlCommand myCommand = new SqlCommand(@"SELECT  id, l1name, l2name,Mobile,Email,Username,Password FROM insurance_company WHERE Username=@Username AND Password=@Password",
@@ -208,8 +208,8 @@ namespace WS_LMS
                     SqlDataAdapter myDa = new SqlDataAdapter(myCommand);
                     myCommand.Parameters.AddWithValue("@Username", Username);
                     myCommand.Parameters.AddWithValue("@Password", Password);
-                    dsWordChangeLaungage = new DataSet();
-                    myDa.Fill(dsWordChangeLaungage);
+                    sqlDataSet = new DataSet();
+                    myDa.Fill(sqlDataSet);
                     myCommand.Dispose();
                     myDa.Dispose();
                 }
@@ -223,11 +223,11 @@ namespace WS_LMS
             {
                 myConnection.GetLMRClose();
             }
-            return dsWordChangeLaungage;
+            return sqlDataSet;
         }
-        #endregion "GET_LOCATION_BY_ID"
+        #endregion "GET_INSURANCE_BY_USERNAME"
 
-        #region "GET_VEH_MODEL"
+        #region "GET_INSURANCE"
         [WebMethod(Description = "GET_INSURANCE")]
         public DataSet GET_INSURANCE()
         {
@@ -254,7 +254,7 @@ namespace WS_LMS
             }
             return sqlDataSet;
         }
-        #endregion "GET_VEH_MODEL"
+        #endregion "GET_INSURANCE"
 
 
         #region "INSERT_COMPANY"
@@ -335,7 +335,7 @@ namespace WS_LMS
                 return result;
             }
         }
-        #endregion "UPDATE_COMPANY"
+        #endregion "UPDATE_COMPANY_DELETE_STATUS"
 
 
         #region "SAVE_USER_LANG"
@@ -361,7 +361,7 @@ namespace WS_LMS
         }
         #endregion "SAVE_USER_LANG"
 
-        #region "GET_MAX_ID_VEH_MODEL"
+        #region "GET_MAX_ID_COMPANY"
         public int GET_MAX_ID_COMPANY()
         {
             int id = 0;
@@ -370,22 +370,22 @@ namespace WS_LMS
             using (SqlConnection objCon = new SqlConnection(strConn))
             {
                 objCon.Open();
-                using (SqlCommand objCommnad = new SqlCommand(strSelect, objCon))
+                using (SqlCommand objCmd = new SqlCommand(strSelect, objCon))
                 {
-                    id = int.Parse(objCommnad.ExecuteScalar().ToString());
+                    id = int.Parse(objCmd.ExecuteScalar().ToString());
                 }
                 myConnection.GetLMRClose();
                 return id;
             }
         }
 
-        #endregion "GET_MAX_ID_VEH_MODEL"
+        #endregion "GET_MAX_ID_COMPANY"
 
-        #region "GET_LOCATION_BY_ID"
+        #region "GET_COMPANY_BY_ID"
         [WebMethod(Description = "GET_LOCATION_BY_ID")]
         public DataSet GET_COMPANY_BY_ID(string id)
         {
-            DataSet dsWordChangeLaungage = new DataSet();
+            DataSet sqlDataSet = new DataSet();
             try
             {
                 using (SqlCommand myCommand = new SqlCommand(@"SELECT       id, l1name, l2name, telephone, fax, l1address, l2address, logo, logo_name,Vat_Percent FROM company WHERE id=@id ORDER BY id",
@@ -394,8 +394,8 @@ namespace WS_LMS
                     myCommand.CommandType = CommandType.Text;
                     SqlDataAdapter myDa = new SqlDataAdapter(myCommand);
                     myCommand.Parameters.AddWithValue("id", id);
-                    dsWordChangeLaungage = new DataSet();
-                    myDa.Fill(dsWordChangeLaungage);
+                    sqlDataSet = new DataSet();
+                    myDa.Fill(sqlDataSet);
                     myCommand.Dispose();
                     myDa.Dispose();
                 }
@@ -409,12 +409,12 @@ namespace WS_LMS
             {
                 myConnection.GetLMRClose();
             }
-            return dsWordChangeLaungage;
+            return sqlDataSet;
         }
-        #endregion "GET_LOCATION_BY_ID"
+        #endregion "GET_COMPANY_BY_ID"
 
 
-        #region "GET_VEH_MODEL"
+        #region "GET_COMPANY"
         [WebMethod(Description = "GET_COMPANY")]
         public DataSet GET_COMPANY()
         {
@@ -442,7 +442,7 @@ namespace WS_LMS
             }
             return sqlDataSet;
         }
-        #endregion "GET_VEH_MODEL"
+        #endregion "GET_COMPANY"
 
 
 
@@ -451,7 +451,7 @@ namespace WS_LMS
 
 
 
-        #region "GET_VEH_MODEL"
+        #region "GET_STATUS"
         [WebMethod(Description = "GET_STATUS")]
         public DataSet GET_STATUS()
         {
@@ -479,7 +479,7 @@ namespace WS_LMS
             }
             return sqlDataSet;
         }
-        #endregion "GET_VEH_MODEL"
+        #endregion "GET_STATUS"
 
 
 
@@ -490,7 +490,7 @@ namespace WS_LMS
 
 
 
-        #region "INSERT_INSURANCE"
+        #region "INSERT_VEHICLE_ENTRY"
         [WebMethod(Description = "INSERT_VEHICLE_ENTRY")]
 
         public int INSERT_VEHICLE_ENTRY(string entry_no,string entry_date, string veh_brand_code, string veh_model_code, string veh_year, 
@@ -597,9 +597,9 @@ namespace WS_LMS
 
 
 
-        #endregion "INSERT_INSURANCE"
+        #endregion "INSERT_VEHICLE_ENTRY"
 
-        #region "UPDATE_INSURANCE"
+        #region "UPDATE_VEHICLE_ENTRY"
         [WebMethod(Description = "UPDATE_VEHICLE_ENTRY")]
         public int UPDATE_VEHICLE_ENTRY(string entry_no, string entry_date, string veh_brand_code, string veh_model_code, string veh_year, string chassis_no, string arrival_date, string location_code, string  ins_comp_code,
             string cus_code, string status, string status_date,  string plate_no, 
@@ -678,7 +678,7 @@ namespace WS_LMS
                 return result;
             }
         }
-        #endregion "UPDATE_INSURANCE"
+        #endregion "UPDATE_VEHICLE_ENTRY"
 
         #region "UPDATE_VEHICLE_ENTRY_FOLLOUP_DATE"
         [WebMethod(Description = "UPDATE_VEHICLE_ENTRY_FOLLOUP_DATE")]
@@ -701,7 +701,7 @@ namespace WS_LMS
                 return result;
             }
         }
-        #endregion "UPDATE_INSURANCE"
+        #endregion "UPDATE_VEHICLE_ENTRY_FOLLOUP_DATE"
 
 
         #region "UPDATE_EXIT_DATE"
@@ -724,9 +724,9 @@ namespace WS_LMS
                 return result;
             }
         }
-        #endregion "UPDATE_INSURANCE"
+        #endregion "UPDATE_EXIT_DATE"
 
-        #region "UPDATE_EXIT_DATE"
+        #region "UPDATE_EXPECTED_DELIVERY_DATE"
         [WebMethod(Description = "UPDATE_EXIT_DATE")]
         public int UPDATE_EXPECTED_DELIVERY_DATE(string entry_no, string Expected_Delivery_Date)
         {
@@ -747,7 +747,7 @@ namespace WS_LMS
                 return result;
             }
         }
-        #endregion "UPDATE_INSURANCE"
+        #endregion "UPDATE_EXPECTED_DELIVERY_DATE"
 
         #region "UPDATE_VEHICLE_ENTRY_STATUS"
         [WebMethod(Description = "UPDATE_VEHICLE_ENTRY_STATUS")]
@@ -771,7 +771,7 @@ namespace WS_LMS
                 return result;
             }
         }
-        #endregion "UPDATE_INSURANCE"
+        #endregion "UPDATE_VEHICLE_ENTRY_STATUS"
 
         #region "UPDATE_VEHICLE_ENTRY_FOLLOWUP_STATUS"
         [WebMethod(Description = "UPDATE_VEHICLE_ENTRY_FOLLOWUP_STATUS")]
@@ -796,7 +796,7 @@ namespace WS_LMS
                 return result;
             }
         }
-        #endregion "UPDATE_INSURANCE"
+        #endregion "UPDATE_VEHICLE_ENTRY_FOLLOWUP_STATUS"
 
 
 
@@ -822,7 +822,7 @@ namespace WS_LMS
                 return result;
             }
         }
-        #endregion "UPDATE_INSURANCE"
+        #endregion "UPDATE_FOLLOWUP_READ_MSG"
 
 
 
