@@ -486,9 +486,9 @@ namespace WS_LMS
         {
             this.Seller = Encoding.UTF8.GetBytes(Seller);
             this.VatNo = Encoding.UTF8.GetBytes(TaxNo);
-            this.dateTime = Encoding.UTF8.GetBytes(dateTime.ToString());
-            this.Total = Encoding.UTF8.GetBytes(Total.ToString());
-            this.Tax = Encoding.UTF8.GetBytes(Tax.ToString());
+            this.dateTime = Encoding.UTF8.GetBytes(dateTime);
+            this.Total = Encoding.UTF8.GetBytes(Total);
+            this.Tax = Encoding.UTF8.GetBytes(Tax);
         }
 
         private byte[] getBytes(int id, byte[] Value)

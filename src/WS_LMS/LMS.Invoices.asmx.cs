@@ -679,8 +679,8 @@ namespace WS_LMS
             }
             catch (Exception ex)
             {
-                Result = ex.Message.ToString();
-                Console.WriteLine(Result); ;
+                Result = ex.Message;
+                Console.WriteLine(Result);
             }
             return Result;
         }

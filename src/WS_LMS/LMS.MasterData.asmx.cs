@@ -164,9 +164,8 @@ namespace WS_LMS
                     myConnection.GetLMRClose();
                 }
             }
-            catch(Exception err)
+            catch(Exception)
             {
-                string m = err.Message.ToString();
             }
             finally
             {
@@ -198,9 +197,8 @@ namespace WS_LMS
                     myConnection.GetLMRClose();
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
-                string m = err.Message.ToString();
             }
             finally
             {

@@ -54,7 +54,6 @@ namespace WS_LMS
         [WebMethod(Description = "GET_VEHICLE_REMINDER_NOTIFICATION_COUNT")]
         public int GET_VEHICLE_REMINDER_NOTIFICATION_COUNT()
         {
-            DataSet DS = new DataSet();
             int _count = 0;
             try
             {
@@ -73,13 +72,11 @@ namespace WS_LMS
                     using (SqlCommand cmd = new SqlCommand(sSQLCmd, myConnection))
                     {
                         cmd.CommandType = CommandType.Text;
-                        SqlDataAdapter DA = new SqlDataAdapter(cmd);
                         object return_value = cmd.ExecuteScalar();
                         if (return_value != null)
                         {
                             _count = int.Parse(return_value.ToString());
                         }
-                        DA.Dispose();
 
                     }
                 }
@@ -100,7 +97,6 @@ namespace WS_LMS
         [WebMethod(Description = "GET_VEHICLE_FOLLOWUP_BY_USER_COUNT")]
         public int GET_VEHICLE_FOLLOWUP_BY_USER_COUNT(string entry_no, string username)
         {
-            DataSet DS = new DataSet();
             int _count=0;
             try
             {
@@ -114,7 +110,6 @@ namespace WS_LMS
                     using (SqlCommand cmd = new SqlCommand(sSQLCmd, myConnection))
                     {
                         cmd.CommandType = CommandType.Text;
-                        SqlDataAdapter DA = new SqlDataAdapter(cmd);
                         cmd.Parameters.AddWithValue("@entry_no", entry_no);
                         cmd.Parameters.AddWithValue("@username", username);
                         object return_value = cmd.ExecuteScalar();
@@ -122,7 +117,6 @@ namespace WS_LMS
                         {
                             _count = int.Parse(return_value.ToString());
                         }
-                        DA.Dispose();
 
                     }
                 }

@@ -14,7 +14,6 @@ namespace WS_LMS
 
         public static SqlConnection GetLMR()
         {
-            string strConn = ConfigurationManager.ConnectionStrings["connection"].ToString();
             sqlcon = new SqlConnection(ConfigurationManager.ConnectionStrings["connection"].ConnectionString);
 
             try
@@ -26,8 +25,7 @@ namespace WS_LMS
             }
             catch (Exception ex)
             {
-                ex.Message.ToString();
-                WriteLog(ex.Message.ToString());
+                WriteLog(ex.Message);
                 throw;
             }
 
@@ -44,8 +42,7 @@ namespace WS_LMS
                 }
                 catch (Exception ex)
                 {
-                    ex.Message.ToString();
-                    WriteLog(ex.Message.ToString());
+                    WriteLog(ex.Message);
                 }
 
             }

@@ -80,14 +80,14 @@ namespace WS_LMS.CommonClass
                         cmdSave.ExecuteNonQuery();
                         cnSave.Close();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         throw;
                     }
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw;
             }
@@ -159,14 +159,14 @@ namespace WS_LMS.CommonClass
                         cmdSave.ExecuteNonQuery();
                         cnSave.Close();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         throw;
                     }
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw;
             }
@@ -201,14 +201,13 @@ namespace WS_LMS.CommonClass
                                 }
                             }
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             throw;
                         }
                         }
-                    catch (SqlException Sqlex)
+                    catch (SqlException)
                     {
-                        Sqlex.Message.ToString();
                         throw;
                     }
 
@@ -245,14 +244,13 @@ namespace WS_LMS.CommonClass
                         cmdSave.Parameters.AddWithValue("@inv_no", inv_no ?? "");
                         cmdSave.ExecuteNonQuery();
                 }
-                    catch (SqlException Sqlex)
+                    catch (SqlException)
                     {
-                        Sqlex.Message.ToString();
                         throw;
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 throw;
             }
