@@ -3,7 +3,7 @@ using static LMS.Tests.Lms;
 
 namespace LMS.Tests;
 
-// Jobs 27-29: follow-ups, the notifications they raise, and the dashboards.
+// Follow-ups, the notifications they raise, and the dashboards.
 public class FollowupTests
 {
     static object Followup(long entry_no, string description, string created_by = "admin", string entry_type = "1") => new

@@ -3,7 +3,7 @@ using static LMS.Tests.Lms;
 
 namespace LMS.Tests;
 
-// Jobs 22-26: invoicing, the e-invoice QR code, payments, manual invoices and vouchers.
+// Invoicing, the e-invoice QR code, payments, manual invoices and vouchers.
 public class InvoiceTests
 {
     // A vehicle entry with an approved quotation: its entry and quotation numbers.

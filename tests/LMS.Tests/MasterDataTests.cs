@@ -3,7 +3,7 @@ using static LMS.Tests.Lms;
 
 namespace LMS.Tests;
 
-// Jobs 1-7 and 9: the master tables that vehicle entries refer to.
+// The master tables that vehicle entries refer to.
 public class MasterDataTests
 {
     static List<Dictionary<string, string>> Listed(string method, string tag) =>

@@ -3,7 +3,7 @@ using static LMS.Tests.Lms;
 
 namespace LMS.Tests;
 
-// Jobs 18-21: quotations, their spare parts and other amounts, and the insurance approval.
+// Quotations, their spare parts and other amounts, and the insurance approval.
 public class QuotationTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using static LMS.Tests.Lms;
 
 namespace LMS.Tests;
 
-// Jobs 30-32: SMS settings and log, the accounting integration, screen usage tracking.
+// SMS settings and log, the accounting integration, screen usage tracking.
 public class SettingsTests
 {
     [Fact]

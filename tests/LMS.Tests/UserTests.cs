@@ -3,7 +3,7 @@ using static LMS.Tests.Lms;
 
 namespace LMS.Tests;
 
-// Jobs 10-12: users, their sign-in and their pages; job 8: the reference lists.
+// Users, their sign-in and their pages, and the reference lists.
 public class UserTests
 {
     static object User(string username, string password = "pass1", int Status = 1, string Name = "Sara") => new

@@ -3,7 +3,7 @@ using static LMS.Tests.Lms;
 
 namespace LMS.Tests;
 
-// Jobs 13-17: the vehicle entry register, its status and dates, search, attachments and documents.
+// The vehicle entry register, its status and dates, search, attachments and documents.
 public class VehicleEntryTests
 {
     [Fact]
